@@ -9,8 +9,8 @@ using System.Linq;
 namespace Bentley.Interop.MicroStationDGN
 {
     public enum MsdElementType { Line, LineString, Shape, CellHeader }
-    public enum MsdDrawingMode { msdDrawingModeNormal, msdDrawingModeTemporary }
-    public enum MsdFillMode { msdFillModeNotFilled, msdFillModeFilled }
+    public enum MsdDrawingMode { msdDrawingModeTemporary }
+    public enum MsdFillMode { msdFillModeNotFilled }
     public enum MsdConversionMode { msdConversionModeDefault }
 
     public class Level
