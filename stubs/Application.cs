@@ -150,10 +150,8 @@ namespace Bentley.Interop.MicroStationDGN
         /// <summary>Turns the view so that its X axis lies at the given angle from world X.</summary>
         public void Turn(double Degrees)
         {
-            Matrix3d m = Application.ZRotation(Degrees * Math.PI / 180.0);
-            Rotation.RowX = Application.NewPoint(m.RowX.X, m.RowY.X, 0.0);
-            Rotation.RowY = Application.NewPoint(m.RowX.Y, m.RowY.Y, 0.0);
-            Rotation.RowZ = m.RowZ;
+            // The axes as rows are the transpose of the turn, which is the opposite turn.
+            Rotation = Application.ZRotation(-Degrees * Math.PI / 180.0);
         }
     }
 }

@@ -84,9 +84,9 @@ namespace Bentley.Interop.MicroStationDGN
             {
                 ILocateCommandEvents locate = (ILocateCommandEvents)active;
                 Element found = app.ActiveModelReference.Elements
-                    .Where(e => criteria.Types.Contains(e.Type) && e.DistanceXY(point) <= LocateTolerance)
+                    .Where(e => criteria.Types.Contains(e.Type))
                     .OrderBy(e => e.DistanceXY(point)).FirstOrDefault();
-                bool accept = found != null;
+                bool accept = found != null && found.DistanceXY(point) <= LocateTolerance;
                 if (accept) locate.LocateFilter(found, ref point, ref accept);
                 if (!accept) locate.LocateFailed();
                 else if (active == locate) locate.Accept(found, ref point, view);
