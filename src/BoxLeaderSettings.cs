@@ -9,6 +9,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using System.Xml;
 using System.IO;
@@ -22,8 +23,8 @@ namespace SolriRa
     public class BoxLeaderSettings
     {
         /// <summary>
-        /// Units and Version come from attributes of the root element; Version stays 1.0 when its
-        /// attribute is missing or empty.
+        /// Units and Version come from attributes of the root element; Units stays empty when its
+        /// attribute is missing, and Version stays 1.0 when its attribute is missing or empty.
         /// </summary>
         public String Units;
         public Double Version;
@@ -121,12 +122,12 @@ namespace SolriRa
                     // attributes are read while the reader sits on it.
                     settingsFileReader.ReadToFollowing("BoxLeaderSettings");
 
-                    newBLSettings.Units = settingsFileReader.GetAttribute("units");
+                    newBLSettings.Units = settingsFileReader.GetAttribute("units") ?? newBLSettings.Units;
 
                     string strRawVersion = settingsFileReader.GetAttribute("version");
                     if (!String.IsNullOrEmpty(strRawVersion))
                     {
-                        newBLSettings.Version = System.Convert.ToDouble(strRawVersion);
+                        newBLSettings.Version = System.Convert.ToDouble(strRawVersion, CultureInfo.InvariantCulture);
                     }
 
                     // ReadNode copies the element and its whole subtree into an XmlNode, so the
@@ -153,7 +154,7 @@ namespace SolriRa
 
                             if (xatGetAttribute != null)
                             {
-                                newBLSettings.LeaderStubLength = System.Convert.ToDouble(xatGetAttribute.Value);
+                                newBLSettings.LeaderStubLength = System.Convert.ToDouble(xatGetAttribute.Value, CultureInfo.InvariantCulture);
                             }
                         }
                         else if (nodeSubMenu.Name == "ArrowCells")
@@ -209,7 +210,7 @@ namespace SolriRa
                                     xatGetAttribute = nodeScale.Attributes["value"];
                                     if (xatGetAttribute != null)
                                     {
-                                        inScale = System.Convert.ToDouble(xatGetAttribute.Value);
+                                        inScale = System.Convert.ToDouble(xatGetAttribute.Value, CultureInfo.InvariantCulture);
                                     }
 
                                     xatGetAttribute = nodeScale.Attributes["isDefault"];
@@ -230,7 +231,7 @@ namespace SolriRa
                             xatGetAttribute = nodeSubMenu.Attributes["height100Scale"];
                             if (xatGetAttribute != null)
                             {
-                                newBLSettings.NoteBoxBaseHeight = System.Convert.ToDouble(xatGetAttribute.Value);
+                                newBLSettings.NoteBoxBaseHeight = System.Convert.ToDouble(xatGetAttribute.Value, CultureInfo.InvariantCulture);
                             }
 
                             // Only BoxSymbology, LeaderSymbology and ArrowSymbology are kept. A
@@ -263,7 +264,7 @@ namespace SolriRa
                             xatGetAttribute = nodeSubMenu.Attributes["height100Scale"];
                             if (xatGetAttribute != null)
                             {
-                                newBLSettings.AsBuiltBoxBaseHeight = System.Convert.ToDouble(xatGetAttribute.Value);
+                                newBLSettings.AsBuiltBoxBaseHeight = System.Convert.ToDouble(xatGetAttribute.Value, CultureInfo.InvariantCulture);
                             }
 
                             foreach (XmlNode nodeSymb in nodeSubMenu.ChildNodes)

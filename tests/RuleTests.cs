@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -21,8 +22,12 @@ namespace BoxLeader.Tests
         [Fact]
         public void SettingsKeepDefaultsForAbsentElementsAndScalesInFileOrder()
         {
-            string folder = SettingsFile("<BoxLeaderSettings units='m'><Scales><Scale name='b' value='2'/><Scale name='a' value='1' isDefault='TRUE'/></Scales></BoxLeaderSettings>");
+            string folder = SettingsFile("<BoxLeaderSettings units='m'><Scales><Scale name='b' value='2'/><Scale name='a' value='0.5' isDefault='TRUE'/></Scales></BoxLeaderSettings>");
+            // The file's numbers read the same where the machine's locale writes a decimal comma.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             BoxLeaderSettings settings = BoxLeaderSettings.LoadBoxLeaderSettings(Path.Combine(folder, "BoxLeaderSettings.xml"));
+            CultureInfo.CurrentCulture = culture;
 
             Assert.Equal(1.0, settings.Version);
             Assert.Equal(0.0, settings.LeaderStubLength);
@@ -30,6 +35,7 @@ namespace BoxLeader.Tests
             Assert.Null(settings.NoteBoxSymb.Level);
             Assert.Equal(new[] { "b", "a" }, settings.Scales.Select(s => s.Name));
             Assert.Equal(new[] { false, true }, settings.Scales.Select(s => s.IsDefault));
+            Assert.Equal(new[] { 2.0, 0.5 }, settings.Scales.Select(s => s.Scale));
         }
 
         [Fact]
