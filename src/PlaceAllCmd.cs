@@ -273,9 +273,11 @@ namespace SolriRa
                 XOutVertices[1] = lnPointMaker.EndPoint;
                 XOutVertices[2].X = BeginPoint.X;
                 XOutVertices[2].Y = XOutVertices[1].Y;
+                XOutVertices[2].Z = BeginPoint.Z;
 
                 XOutVertices[3].X = XOutVertices[1].X;
                 XOutVertices[3].Y = BeginPoint.Y;
+                XOutVertices[3].Z = BeginPoint.Z;
                 XOutVertices[4] = BeginPoint;
                 XOutVertices[5] = XOutVertices[2];
                 XOutVertices[6] = XOutVertices[1];
@@ -315,10 +317,13 @@ namespace SolriRa
                 boxDrawVerts[0] = BeginPoint;
                 boxDrawVerts[1].X = BeginPoint.X;
                 boxDrawVerts[1].Y = BeginPoint.Y + boxYWay * boxHeight;
+                boxDrawVerts[1].Z = BeginPoint.Z;
                 boxDrawVerts[2].X = lnPointMaker.EndPoint.X;
                 boxDrawVerts[2].Y = BeginPoint.Y + boxYWay * boxHeight;
+                boxDrawVerts[2].Z = BeginPoint.Z;
                 boxDrawVerts[3].X = boxDrawVerts[2].X;
                 boxDrawVerts[3].Y = BeginPoint.Y;
+                boxDrawVerts[3].Z = BeginPoint.Z;
                 boxDrawVerts[4] = BeginPoint;
 
                 boxElem = BoxLeaderAddIn.ComApp.CreateShapeElement1(null, ref boxDrawVerts, MsdFillMode.msdFillModeNotFilled);

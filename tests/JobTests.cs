@@ -104,6 +104,10 @@ namespace BoxLeader.Tests
             Assert.All(Model.Skip(2), e => Assert.Equal(stub.GraphicGroup, e.GraphicGroup));
             Assert.All(Model.Skip(2), e => Assert.Equal(3, e.Color));
             Assert.IsType<PlaceAllCmd>(Active);
+
+            // A box picked at a depth lies flat at that depth.
+            Input("XY=0,0,5", "XY=10,-3,5", "XY=5,-5,5");
+            Assert.All(Model[4].AsShapeElement().GetVertices().Concat(Model[5].AsLineElement().Points), p => Assert.Equal(5.0, p.Z));
         }
 
         [Fact]
@@ -143,8 +147,9 @@ namespace BoxLeader.Tests
                          xout.AsLineElement().Points.Select(p => p.ToString()));
             Assert.Equal(4, xout.Color);
             Assert.Equal(2, xout.LineWeight);
-            Input("XY=10,0", "XY=12,2");
+            Input("XY=10,0,5", "XY=12,2,5");
             Assert.Equal(2, Model.Count);
+            Assert.All(Model[1].AsLineElement().Points, p => Assert.Equal(5.0, p.Z));
         }
 
         [Fact]
