@@ -55,9 +55,11 @@ namespace SolriRa
         {
             Initializing = true;
             // Attach comes first; after it the title and all controls are rebuilt from scratch, so
-            // controls from the previous command's layout never remain.
+            // controls from the previous command's layout never remain. They are disposed, not
+            // only removed, so their window handles are released.
             AttachToToolSettings(BoxLeaderAddIn.MyAddin);
             this.Text = BoxLeaderAddIn.ActiveCommand;
+            for (int i = this.Controls.Count - 1; i >= 0; i--) this.Controls[i].Dispose();
             this.Controls.Clear();
             this.SuspendLayout();
 

@@ -103,6 +103,10 @@ namespace SolriRa
                     else
                     {
                         System.Windows.Forms.MessageBox.Show("Could not create Box, please try again", BoxLeaderAddIn.ActiveCommand, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+
+                        // As on the third click, the first corner is kept and the next click picks
+                        // the second corner again.
+                        HavePointEnd = false;
                         BoxLeaderAddIn.ComApp.CommandState.StartDynamics();
 
                         return;
@@ -393,8 +397,12 @@ namespace SolriRa
 
             lnLeaderStub = BoxLeaderAddIn.ComApp.CreateLineElement1(null, ref stubVerts);
 
-            // orient properly
-            if (BoxLeaderAddIn.ComApp.Point3dInPolygonXY(ref stubVerts[1], ref boxVerts, 0.0) == (int)PT_IN_POLYGON.PT_IN_POLYGON_INSIDE)
+            // orient properly: the point half the box's height along the stub is inside the box
+            // exactly when the stub points into it, also when the stub is longer than the box is
+            // high and its end lies past the opposite edge.
+            double dblHalfHeightFraction = BoxLeaderAddIn.ComApp.Point3dDistanceXY(ref boxVerts[0], ref boxVerts[1]) / (2.0 * BoxLeaderAddIn.ComApp.Point3dDistanceXY(ref stubVerts[0], ref stubVerts[1]));
+            Point3d pntHalfHeight = BoxLeaderAddIn.ComApp.Point3dInterpolate(ref stubVerts[0], dblHalfHeightFraction, ref stubVerts[1]);
+            if (BoxLeaderAddIn.ComApp.Point3dInPolygonXY(ref pntHalfHeight, ref boxVerts, 0.0) == (int)PT_IN_POLYGON.PT_IN_POLYGON_INSIDE)
             {
                 // The fixed direction can point into the box. With a view angle of 0, a downward
                 // box of height 0.5 and a stub length of 0.2, the far-edge stub runs from (5,-0.5)
