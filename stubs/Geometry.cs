@@ -70,28 +70,11 @@ namespace Bentley.Interop.MicroStationDGN
             return true;
         }
 
-        /// <summary>Axis 0, 1 or 2 is X, Y or Z.</summary>
+        /// <summary>Axis 2 is Z, the one axis that BoxLeader turns about.</summary>
         public Matrix3d Matrix3dFromAxisAndRotationAngle(int Axis, double Radians)
         {
-            double c = Math.Cos(Radians), s = Math.Sin(Radians);
-            Matrix3d m;
-            if (Axis == 0)
-            {
-                m.RowX = NewPoint(1.0, 0.0, 0.0);
-                m.RowY = NewPoint(0.0, c, -s);
-                m.RowZ = NewPoint(0.0, s, c);
-            }
-            else if (Axis == 1)
-            {
-                m.RowX = NewPoint(c, 0.0, s);
-                m.RowY = NewPoint(0.0, 1.0, 0.0);
-                m.RowZ = NewPoint(-s, 0.0, c);
-            }
-            else
-            {
-                m = ZRotation(Radians);
-            }
-            return m;
+            if (Axis != 2) throw new NotSupportedException("The stand-in turns about the Z axis (2) only");
+            return ZRotation(Radians);
         }
 
         public Point3d Point3dOne()
