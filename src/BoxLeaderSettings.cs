@@ -102,8 +102,6 @@ namespace SolriRa
 
             BoxLeaderSettings newBLSettings = new BoxLeaderSettings();
 
-            XmlDocument docSettings = new XmlDocument();
-
             XmlReaderSettings xrSettings = new XmlReaderSettings();
             // Fragment conformance relaxes document-level checks such as requiring a single root.
             // Whitespace and comments are dropped so the child loops below see only elements.
@@ -112,7 +110,7 @@ namespace SolriRa
             xrSettings.IgnoreComments = true;
 
             // Serves only to build nodes through ReadNode.
-            XmlDocument xdLayouts = new XmlDocument();
+            XmlDocument docSettings = new XmlDocument();
 
             try
             {
@@ -132,7 +130,7 @@ namespace SolriRa
 
                     // ReadNode copies the element and its whole subtree into an XmlNode, so the
                     // children are walked with DOM calls from here on.
-                    XmlNode nodeBLSettings = xdLayouts.ReadNode(settingsFileReader);
+                    XmlNode nodeBLSettings = docSettings.ReadNode(settingsFileReader);
 
                     if (nodeBLSettings == null)
                     {
@@ -144,24 +142,24 @@ namespace SolriRa
                     // Children are matched by exact, case-sensitive name, and unknown ones are
                     // ignored. A repeated section overwrites earlier values, while Scales keeps
                     // appending.
-                    foreach (XmlNode nodeSubMenu in nodeBLSettings.ChildNodes)
+                    foreach (XmlNode nodeSection in nodeBLSettings.ChildNodes)
                     {
-                        if (nodeSubMenu.Name == "LeaderStub")
+                        if (nodeSection.Name == "LeaderStub")
                         {
                             XmlAttribute xatGetAttribute;
 
-                            xatGetAttribute = nodeSubMenu.Attributes["length100Scale"];
+                            xatGetAttribute = nodeSection.Attributes["length100Scale"];
 
                             if (xatGetAttribute != null)
                             {
                                 newBLSettings.LeaderStubLength = System.Convert.ToDouble(xatGetAttribute.Value, CultureInfo.InvariantCulture);
                             }
                         }
-                        else if (nodeSubMenu.Name == "ArrowCells")
+                        else if (nodeSection.Name == "ArrowCells")
                         {
                             XmlAttribute xatGetAttribute;
 
-                            xatGetAttribute = nodeSubMenu.Attributes["libraryName"];
+                            xatGetAttribute = nodeSection.Attributes["libraryName"];
                             if (xatGetAttribute != null)
                             {
                                 newBLSettings.ArrowCellLibrary = xatGetAttribute.Value;
@@ -174,21 +172,21 @@ namespace SolriRa
                                 }
                             }
 
-                            xatGetAttribute = nodeSubMenu.Attributes["cellNameLtSide"];
+                            xatGetAttribute = nodeSection.Attributes["cellNameLtSide"];
                             if (xatGetAttribute != null)
                             {
                                 newBLSettings.ArrowCellLt = xatGetAttribute.Value;
                             }
 
-                            xatGetAttribute = nodeSubMenu.Attributes["cellNameRtSide"];
+                            xatGetAttribute = nodeSection.Attributes["cellNameRtSide"];
                             if (xatGetAttribute != null)
                             {
                                 newBLSettings.ArrowCellRt = xatGetAttribute.Value;
                             }
                         }
-                        else if (nodeSubMenu.Name == "Scales")
+                        else if (nodeSection.Name == "Scales")
                         {
-                            foreach (XmlNode nodeScale in nodeSubMenu.ChildNodes)
+                            foreach (XmlNode nodeScale in nodeSection.ChildNodes)
                             {
                                 if (nodeScale.Name == "Scale")
                                 {
@@ -224,11 +222,11 @@ namespace SolriRa
                                 }
                             }
                         }
-                        else if (nodeSubMenu.Name == "NotesBox")
+                        else if (nodeSection.Name == "NotesBox")
                         {
                             XmlAttribute xatGetAttribute;
 
-                            xatGetAttribute = nodeSubMenu.Attributes["height100Scale"];
+                            xatGetAttribute = nodeSection.Attributes["height100Scale"];
                             if (xatGetAttribute != null)
                             {
                                 newBLSettings.NoteBoxBaseHeight = System.Convert.ToDouble(xatGetAttribute.Value, CultureInfo.InvariantCulture);
@@ -237,7 +235,7 @@ namespace SolriRa
                             // Only BoxSymbology, LeaderSymbology and ArrowSymbology are kept. A
                             // child that fails to parse leaves the default for its slot, and
                             // children with other names are still parsed but discarded.
-                            foreach (XmlNode nodeSymb in nodeSubMenu.ChildNodes)
+                            foreach (XmlNode nodeSymb in nodeSection.ChildNodes)
                             {
                                 Symbology newSymb = Symbology.FromXmlNode(nodeSymb);
                                 if (newSymb != null)
@@ -257,17 +255,17 @@ namespace SolriRa
                                 }
                             }
                         }
-                        else if (nodeSubMenu.Name == "AsBuiltBox")
+                        else if (nodeSection.Name == "AsBuiltBox")
                         {
                             XmlAttribute xatGetAttribute;
 
-                            xatGetAttribute = nodeSubMenu.Attributes["height100Scale"];
+                            xatGetAttribute = nodeSection.Attributes["height100Scale"];
                             if (xatGetAttribute != null)
                             {
                                 newBLSettings.AsBuiltBoxBaseHeight = System.Convert.ToDouble(xatGetAttribute.Value, CultureInfo.InvariantCulture);
                             }
 
-                            foreach (XmlNode nodeSymb in nodeSubMenu.ChildNodes)
+                            foreach (XmlNode nodeSymb in nodeSection.ChildNodes)
                             {
                                 Symbology newSymb = Symbology.FromXmlNode(nodeSymb);
                                 if (newSymb != null)
@@ -287,11 +285,11 @@ namespace SolriRa
                                 }
                             }
                         }
-                        else if (nodeSubMenu.Name == "XOutBox")
+                        else if (nodeSection.Name == "XOutBox")
                         {
                             // XOutBox has no height attribute because CreateBox sizes crosses from
                             // both corners; only BoxSymbology is read.
-                            foreach (XmlNode nodeSymb in nodeSubMenu.ChildNodes)
+                            foreach (XmlNode nodeSymb in nodeSection.ChildNodes)
                             {
                                 Symbology newSymb = Symbology.FromXmlNode(nodeSymb);
                                 if (newSymb != null)
