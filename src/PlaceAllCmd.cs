@@ -142,8 +142,8 @@ namespace SolriRa
                     eBox.GraphicGroup = iCurrentGroupNumber;
                     eStub.GraphicGroup = iCurrentGroupNumber;
                     
-                    BoxLeaderAddIn.ComApp.ActiveModelReference.AddElement((Element)eBox);
-                    BoxLeaderAddIn.ComApp.ActiveModelReference.AddElement((Element)eStub);
+                    BoxLeaderAddIn.ComApp.ActiveModelReference.AddElement(eBox);
+                    BoxLeaderAddIn.ComApp.ActiveModelReference.AddElement(eStub);
 
                     // start place leader command...
                     BoxLeaderAddIn.StartPlaceLeaderCommand(eStub.AsLineElement(), "ALL");
@@ -263,8 +263,6 @@ namespace SolriRa
 
             lnPointMaker = BoxLeaderAddIn.ComApp.CreateLineElement2(null, ref BeginPoint, ref EndPoint);
             lnPointMaker.RotateAboutZ(ref BeginPoint, dblViewAngle);
-
-            boxElem = null;
 
             if (BoxLeaderAddIn.ActiveMode == "XOUT")
             {
