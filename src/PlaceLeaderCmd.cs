@@ -48,9 +48,9 @@ namespace SolriRa
         {
             // The elements are created again from the same two points rather than taken from
             // Dynamics, and both get the stub's group so they stay with the box.
-            Element MyElm = CreateLeader(pntBeg, Point);
-            MyElm.GraphicGroup = intGG;
-            BoxLeaderAddIn.ComApp.ActiveModelReference.AddElement(MyElm);
+            Element LeaderElm = CreateLeader(pntBeg, Point);
+            LeaderElm.GraphicGroup = intGG;
+            BoxLeaderAddIn.ComApp.ActiveModelReference.AddElement(LeaderElm);
             Element ArrowElm = CreateArrow(pntBeg, Point);
             ArrowElm.GraphicGroup = intGG;
             BoxLeaderAddIn.ComApp.ActiveModelReference.AddElement(ArrowElm);
@@ -169,22 +169,22 @@ namespace SolriRa
             // Scaling the unit point by ActiveScale gives a uniform factor: at ActiveScale 50 the
             // cell is placed at 50 in x, y and z.
             Point3d ArrowScaleFactor = BoxLeaderAddIn.ComApp.Point3dScale(ref ArrowInsPoint, BoxLeaderAddIn.ActiveScale);
-            Element ArrowChar = BoxLeaderAddIn.ComApp.CreateCellElement2(CellName, ref EndPoint, ref ArrowScaleFactor, true, ref ArrowRotation);
+            Element ArrowCell = BoxLeaderAddIn.ComApp.CreateCellElement2(CellName, ref EndPoint, ref ArrowScaleFactor, true, ref ArrowRotation);
             if (BoxLeaderAddIn.ActiveMode == "NOTE")
             {
                 if (BoxLeaderAddIn.BLSettings.NoteArrowSymb != null)
                 {
-                    BoxLeaderAddIn.BLSettings.NoteArrowSymb.SetToElement(ref ArrowChar);
+                    BoxLeaderAddIn.BLSettings.NoteArrowSymb.SetToElement(ref ArrowCell);
                 }
             }
             else if (BoxLeaderAddIn.ActiveMode == "ASBUILT")
             {
                 if (BoxLeaderAddIn.BLSettings.AsBuiltArrowSymb != null)
                 {
-                    BoxLeaderAddIn.BLSettings.AsBuiltArrowSymb.SetToElement(ref ArrowChar);
+                    BoxLeaderAddIn.BLSettings.AsBuiltArrowSymb.SetToElement(ref ArrowCell);
                 }
             }
-            return ArrowChar;
+            return ArrowCell;
         }
         #endregion // Private Methods
         }
