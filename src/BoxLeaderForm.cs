@@ -81,9 +81,9 @@ namespace SolriRa
                 cppColorCtrl.SelectedValueChanged += new EventHandler(cppColorCtrl_SelectedValueChanged);
                 // The picker is seeded from NoteBoxSymb.Color, the same value the change handler
                 // below later overwrites together with the leader and arrow colors.
-                ElementColor MyCellColor = new ElementColor((ColorSupport)2);
-                MyCellColor.SetIndex(BoxLeaderAddIn.BLSettings.NoteBoxSymb.Color, Bentley.Internal.MicroStation.ModelReference.Active);
-                cppColorCtrl.SelectedValue = new ElementColor((ColorSupport)2, MyCellColor);
+                ElementColor MyElementColor = new ElementColor((ColorSupport)2);
+                MyElementColor.SetIndex(BoxLeaderAddIn.BLSettings.NoteBoxSymb.Color, Bentley.Internal.MicroStation.ModelReference.Active);
+                cppColorCtrl.SelectedValue = new ElementColor((ColorSupport)2, MyElementColor);
                 this.Controls.Add(cppColorCtrl);
                 this.Controls.Add(lblColor);
                 #endregion
@@ -160,7 +160,7 @@ namespace SolriRa
                     rdoNew.Top = 12 + row * 19;
                     rdoNew.Text = thisScale.Name;
                     rdoNew.Width = 82;
-                    rdoNew.Click += new System.EventHandler(this.rdoNew_Click);
+                    rdoNew.Click += new System.EventHandler(this.rdoScale_Click);
                     this.grpScale.Controls.Add(rdoNew);
 
                     // && binds tighter than ||, so a scale is checked either when no scale has
@@ -220,22 +220,22 @@ namespace SolriRa
                 // The picked color's raw index is applied to box, leader and arrow alike; the
                 // change exists only in the in-memory BLSettings and is lost when a key-in reloads
                 // the file.
-                ElementColor MyCellColor = cppColorCtrl.SelectedValue;
-                int MyNewColor = MyCellColor.GetRawColorIndex(Bentley.Internal.MicroStation.ModelReference.Active);
+                ElementColor MyElementColor = cppColorCtrl.SelectedValue;
+                int MyNewColor = MyElementColor.GetRawColorIndex(Bentley.Internal.MicroStation.ModelReference.Active);
                 BoxLeaderAddIn.BLSettings.NoteBoxSymb.Color = MyNewColor;
                 BoxLeaderAddIn.BLSettings.NoteLeaderSymb.Color = MyNewColor;
                 BoxLeaderAddIn.BLSettings.NoteArrowSymb.Color = MyNewColor;
             }
         }
         //---------------------------------------
-        private void rdoNew_Click(object sender, EventArgs e)
+        private void rdoScale_Click(object sender, EventArgs e)
         {
-            System.Windows.Forms.RadioButton rdoOld = (System.Windows.Forms.RadioButton)sender;
+            System.Windows.Forms.RadioButton rdoScale = (System.Windows.Forms.RadioButton)sender;
             // The clicked button is matched back to its scale by its text, which is the scale's
             // Name; when names repeat, the first matching entry wins.
             foreach (ScaleData thisScale in BoxLeaderAddIn.BLSettings.Scales)
             {
-                if (thisScale.Name == rdoOld.Text)
+                if (thisScale.Name == rdoScale.Text)
                 {
                     BoxLeaderAddIn.ActiveScale = thisScale.Scale;
                     break;
