@@ -25,7 +25,7 @@ namespace SolriRa
         {
             // Settings are reread on every key-in, so a color picked in the panel lasts only until
             // the next key-in replaces BLSettings; on a nonzero result no command starts.
-            if (BoxLeaderAddIn.LoadSettings() == 0)
+            if (BoxLeaderAddIn.LoadSettings() == SUCCESS)
             {
                 BoxLeaderAddIn.ActiveCommand = "Place Note Box";
                 BoxLeaderAddIn.ActiveMode = "NOTE";
@@ -35,7 +35,7 @@ namespace SolriRa
 
         public static void NotesLeaderCommand(string unparsed)
         {
-            if (BoxLeaderAddIn.LoadSettings() == 0)
+            if (BoxLeaderAddIn.LoadSettings() == SUCCESS)
             {
                 BoxLeaderAddIn.ActiveCommand = "Place Note Leader";
                 BoxLeaderAddIn.ActiveMode = "NOTE";
@@ -47,7 +47,7 @@ namespace SolriRa
 
         public static void AsBuiltCommand(string unparsed)
         {
-            if (BoxLeaderAddIn.LoadSettings() == 0)
+            if (BoxLeaderAddIn.LoadSettings() == SUCCESS)
             {
                 BoxLeaderAddIn.ActiveCommand = "Place As-Built Box";
                 BoxLeaderAddIn.ActiveMode = "ASBUILT";
@@ -57,7 +57,7 @@ namespace SolriRa
 
         public static void AsBuiltLeaderCommand(string unparsed)
         {
-            if (BoxLeaderAddIn.LoadSettings() == 0)
+            if (BoxLeaderAddIn.LoadSettings() == SUCCESS)
             {
                 BoxLeaderAddIn.ActiveCommand = "Place As Built Leader";
                 BoxLeaderAddIn.ActiveMode = "ASBUILT";
@@ -67,7 +67,7 @@ namespace SolriRa
 
         public static void XOutCommand(string unparsed)
         {
-            if (BoxLeaderAddIn.LoadSettings() == 0)
+            if (BoxLeaderAddIn.LoadSettings() == SUCCESS)
             {
                 BoxLeaderAddIn.ActiveCommand = "Place X-Out Box";
                 BoxLeaderAddIn.ActiveMode = "XOUT";
