@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BoxLeader.Tests
 {
-    /// <summary>The rules that the jobs rest on.</summary>
+    /// <summary>The rules that the commands rest on.</summary>
     public class RuleTests : AddInTest
     {
         static string SettingsFile(string root)

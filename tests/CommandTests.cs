@@ -62,7 +62,7 @@ namespace BoxLeader.Tests
         }
     }
 
-    public class JobTests : AddInTest
+    public class CommandTests : AddInTest
     {
         [Fact]
         public void EachKeyinOfTheTableReachesItsHandler()
