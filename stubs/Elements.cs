@@ -62,7 +62,7 @@ namespace Bentley.Interop.MicroStationDGN
         }
 
         /// <summary>Turns every point counter-clockwise about the pivot.</summary>
-        public virtual void RotateAboutZ(ref Point3d Pivot, double Angle)
+        public void RotateAboutZ(ref Point3d Pivot, double Angle)
         {
             for (int i = 0; i < Points.Length; i++)
             {
@@ -125,22 +125,6 @@ namespace Bentley.Interop.MicroStationDGN
 
         /// <summary>Degrees that the cell is turned about Z.</summary>
         public double Angle { get { return Math.Atan2(Rotation.RowY.X, Rotation.RowX.X) * 180.0 / Math.PI; } }
-
-        public override void RotateAboutZ(ref Point3d Pivot, double Angle)
-        {
-            base.RotateAboutZ(ref Pivot, Angle);
-            Matrix3d turn = Application.ZRotation(Angle), m = Rotation;
-            Rotation.RowX = Row(turn.RowX, m);
-            Rotation.RowY = Row(turn.RowY, m);
-            Rotation.RowZ = Row(turn.RowZ, m);
-        }
-
-        static Point3d Row(Point3d r, Matrix3d m)
-        {
-            return Application.NewPoint(r.X * m.RowX.X + r.Y * m.RowY.X + r.Z * m.RowZ.X,
-                                     r.X * m.RowX.Y + r.Y * m.RowY.Y + r.Z * m.RowZ.Y,
-                                     r.X * m.RowX.Z + r.Y * m.RowY.Z + r.Z * m.RowZ.Z);
-        }
 
         public override string ToString()
         {
