@@ -38,6 +38,12 @@ namespace BoxLeader.Tests
             return "XY=" + x.ToString(CultureInfo.InvariantCulture) + "," + y.ToString(CultureInfo.InvariantCulture);
         }
 
+        /// <summary>The panel's plot-scale buttons.</summary>
+        protected static IEnumerable<RadioButton> Radios(BoxLeaderForm panel)
+        {
+            return panel.Controls.OfType<GroupBox>().Single().Controls.OfType<RadioButton>();
+        }
+
         protected List<Element> Model { get { return app.ActiveModelReference.Elements; } }
         protected object Active { get { return app.CommandState.ActiveCommand; } }
 
@@ -184,7 +190,7 @@ namespace BoxLeader.Tests
             Assert.Equal(new[] { 7, 7, 7 }, new[] { settings.NoteBoxSymb.Color, settings.NoteLeaderSymb.Color, settings.NoteArrowSymb.Color });
             Assert.Equal(new[] { 1, 1, 1 }, new[] { settings.AsBuiltBoxSymb.Color, settings.AsBuiltLeaderSymb.Color, settings.AsBuiltArrowSymb.Color });
 
-            panel.Controls.OfType<GroupBox>().Single().Controls.OfType<RadioButton>().Single(r => r.Text == "1:500").PerformClick();
+            Radios(panel).Single(r => r.Text == "1:500").PerformClick();
             Assert.Equal(5.0, BoxLeaderAddIn.ActiveScale);
 
             panel.Controls.OfType<Button>().Single(b => b.Text == "Leader").PerformClick();

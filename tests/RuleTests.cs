@@ -132,11 +132,6 @@ namespace BoxLeader.Tests
             Assert.Empty(panel.Controls);
         }
 
-        static System.Collections.Generic.IEnumerable<System.Windows.Forms.RadioButton> Radios(BoxLeaderForm panel)
-        {
-            return panel.Controls.OfType<System.Windows.Forms.GroupBox>().Single().Controls.OfType<System.Windows.Forms.RadioButton>();
-        }
-
         [Fact]
         public void LocateRefusesUngroupedElementsAndBoxesThatHaveALeader()
         {
